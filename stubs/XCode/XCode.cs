@@ -54,14 +54,10 @@ namespace XCode.Configuration
             TableName = table.Name;
             ConnName = table.ConnName;
             Fields = type.GetProperties()
-                .Where(p => p.GetCustomAttribute<BindColumnAttribute>() != null)
-                .OrderBy(p => p.GetCustomAttribute<BindColumnAttribute>().Order)
-                .Select(p => new Field
-                {
-                    Name = p.GetCustomAttribute<BindColumnAttribute>().Name,
-                    RawType = p.GetCustomAttribute<BindColumnAttribute>().RawType,
-                    Length = p.GetCustomAttribute<DataObjectFieldAttribute>()?.Length ?? 0
-                })
+                .Select(p => new { Column = p.GetCustomAttribute<BindColumnAttribute>(), Data = p.GetCustomAttribute<DataObjectFieldAttribute>() })
+                .Where(c => c.Column != null)
+                .OrderBy(c => c.Column.Order)
+                .Select(c => new Field { Name = c.Column.Name, RawType = c.Column.RawType, Length = c.Data?.Length ?? 0 })
                 .ToList();
         }
 
