@@ -355,8 +355,8 @@ namespace DateTimePeriodTable
                 model.MONTH = date.Month + "月";
                 // DayOfWeek counts Sunday as 0 through Saturday as 6, which matches the order of
                 // weekDays.
-                int weekDayNub = Convert.ToInt32(model.STAT_DATE.DayOfWeek);
-                model.WEEK = weekDays[weekDayNub];//星期                
+                int weekDayNumber = Convert.ToInt32(model.STAT_DATE.DayOfWeek);
+                model.WEEK = weekDays[weekDayNumber];//星期                
                 // Dividing by 3.1 instead of 3 keeps the last month of each quarter from rounding
                 // up: month 3 gives 0.97 and becomes 1, month 4 gives 1.29 and becomes 2, and
                 // month 12 gives 3.87 and becomes 4.
@@ -364,7 +364,7 @@ namespace DateTimePeriodTable
                 model.DAYS_MONTH = (short)date.Day;
                 model.DAYS_YEAR = (short)date.DayOfYear;
                 // Moves Sunday from 0 to 7, so the week runs Monday=1 through Sunday=7.
-                model.DAYS_WEED = (short)(weekDayNub == 0 ? 7 : weekDayNub); ;                
+                model.DAYS_WEED = (short)(weekDayNumber == 0 ? 7 : weekDayNumber); ;                
                 model.MONTH_YEAR = (short)date.Month;
                 model.WEEK_YEAR = (short)GetWeekOfYear(date);
 
