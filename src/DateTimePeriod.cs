@@ -364,7 +364,7 @@ namespace DateTimePeriodTable
                 model.DAYS_MONTH = (short)date.Day;
                 model.DAYS_YEAR = (short)date.DayOfYear;
                 // Moves Sunday from 0 to 7, so the week runs Monday=1 through Sunday=7.
-                model.DAYS_WEED = (short)(weekDayNumber == 0 ? 7 : weekDayNumber); ;                
+                model.DAYS_WEED = (short)(weekDayNumber == 0 ? 7 : weekDayNumber);
                 model.MONTH_YEAR = (short)date.Month;
                 model.WEEK_YEAR = (short)GetWeekOfYear(date);
 
@@ -389,12 +389,11 @@ namespace DateTimePeriodTable
             // day is the number of days from January 1 through the first Saturday. For 2010,
             // January 1 is a Friday (5), so day = 2.
             int day = 7 - Convert.ToInt32(DateTime.Parse(date.Year+"-1-1").DayOfWeek);
-            int dateOfYear = date.DayOfYear;
             // Days up to and including that first Saturday give a zero or negative ceiling, which
             // becomes week 1. Each later Sunday starts a new week. In 2010, Jan 1 gives
             // ceil(-1/7)=0, so week 1, and Jan 3 gives ceil(1/7)=1, so week 2. The result stays
             // below 100, within the two-digit column.
-            return Convert.ToInt32(Math.Ceiling((dateOfYear - day) / 7.0)) + 1;
+            return Convert.ToInt32(Math.Ceiling((date.DayOfYear - day) / 7.0)) + 1;
           
         }
         #endregion
